@@ -1,0 +1,24 @@
+using UnityEngine;
+using TMPro;
+using UnityEngine.UI;
+
+public class ClassButton : MonoBehaviour
+{
+    [SerializeField] private Image buttonBackground;
+    [SerializeField] private bool isCurrentlySelected;
+
+    [SerializeField] private Color normalColor;
+    [SerializeField] private Color selectedColor;
+
+    public void UI_OnClick()
+    {
+        buttonBackground.color = normalColor;
+    }
+
+    public void UI_OnUnclick()
+    {
+        buttonBackground.color = selectedColor;
+    }
+
+
+}

@@ -1,0 +1,50 @@
+using System.Collections;
+using System.IO.Pipes;
+using Photon.Pun;
+using TMPro;
+using UnityEngine;
+
+[System.Serializable]
+public class FiringSystemModule
+{
+    public FiringSystem fs;
+    public float delay;
+}
+
+
+public class FiringSystemController : MonoBehaviourPun
+{
+    [SerializeField] private FiringSystemModule[] modules;
+
+    public FiringSystemModule[] getModules()
+    {
+        return (modules);
+    }
+
+    public FiringSystemModule getModuleByIndex(int i)
+    {
+        return (modules[i]);
+    }
+
+    public void Fire()
+    {
+        photonView.RPC(nameof(FireRPC), RpcTarget.AllBuffered);
+    }
+    [PunRPC]
+    private void FireRPC()
+    {
+        foreach (FiringSystemModule module in modules)
+        {
+            // Delays run in parallel from the controller's fire call.
+            StartCoroutine(nameof(FireModule), module);
+        }
+    }
+
+    IEnumerator FireModule(FiringSystemModule mod)
+    {
+        yield return new WaitForSeconds(mod.delay);
+        // mod.fs must be assigned. A 2 s delay here plus a 1 s module delay lights that module at
+        // 3 s.
+        mod.fs.Fire();
+    }
+}

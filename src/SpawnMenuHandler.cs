@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Photon.Pun;
+using TMPro;
+using UnityEngine.UI;
+
+public class SpawnMenuHandler : MonoBehaviour
+{
+    [SerializeField] private Canvas mainCanvas;
+
+    [SerializeField] private FloaterInstantiated[] floaters;
+    [SerializeField] private GameObject floaterPrefab;
+
+    [SerializeField] private Transform cakeContent;
+    [SerializeField] private Transform rocketContent;
+    [SerializeField] private Transform shellContent;
+    [SerializeField] private Transform firecrackersContent;
+    [SerializeField] private Transform fountainContent;
+    [SerializeField] private Transform specialContent;
+    [SerializeField] private Transform singleshotsContent;
+
+    [SerializeField] private TMP_InputField[] inputFields;
+
+    [SerializeField] private ClassButton[] classButtons;
+
+
+
+
+    [SerializeField] private List<Floater> instantiatedFloaters = new List<Floater>();
+
+    [SerializeField] private GameObject[] menus;
+    public GameObject[] Menus { get { return menus; } }
+
+    public Canvas MainCanvas { get { return mainCanvas; } }
+
+    public void UI_FilterByName(int index)
+    {
+        FilterByName(inputFields[index].text);
+    }
+
+    public void UI_FilterByClass(int Class)
+    {
+        FilterByClass((FireworkClass)Class);
+    }
+
+    public void OnDisable()
+    {
+        FilterByClass(FireworkClass.F1);
+    }
+
+    void Start()
+    {
+        InstantiateFloaters();
+    }
+
+    void InstantiateFloaters()
+    {
+        foreach (FloaterInstantiated floater in floaters)
+        {
+            switch (floater.fireworkType)
+            {
+                case FireworkType.Cake:
+                    GameObject temp = Instantiate(floaterPrefab, cakeContent);
+                    temp.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(temp.GetComponent<Floater>());           
+                    break;
+                case FireworkType.Rocket:
+                    GameObject temp2 = Instantiate(floaterPrefab, rocketContent);
+                    temp2.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(temp2.GetComponent<Floater>());
+                    break;
+                case FireworkType.Shell:
+                    GameObject temp3 = Instantiate(floaterPrefab, shellContent);
+                    temp3.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(temp3.GetComponent<Floater>());
+                    break;
+                case FireworkType.Firecracker:
+                    GameObject temp4 = Instantiate(floaterPrefab, firecrackersContent);
+                    temp4.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(temp4.GetComponent<Floater>());
+                    break;
+                case FireworkType.Fountain:
+                    GameObject temp5 = Instantiate(floaterPrefab, fountainContent);
+                    temp5.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(temp5.GetComponent<Floater>());
+                    break;
+                case FireworkType.Special:
+                    GameObject temp6 = Instantiate(floaterPrefab, specialContent);
+                    temp6.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(temp6.GetComponent<Floater>());
+                    break;
+                case FireworkType.Singleshot:
+                    GameObject temp7 = Instantiate(floaterPrefab, singleshotsContent);
+                    temp7.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(temp7.GetComponent<Floater>());
+                    break;
+            }
+        }
+    }
+
+    public void FilterByClass(FireworkClass fireworkClass)
+    {
+        foreach (Floater floater in instantiatedFloaters)
+        {
+            if (floater.FireworkClass == fireworkClass)
+            {
+                floater.gameObject.SetActive(true);
+            }
+            else
+            {
+                floater.gameObject.SetActive(false);
+            }
+        }
+    }
+
+    public void FilterByName(string name)
+    {
+        foreach (Floater floater in instantiatedFloaters)
+        {
+            if (floater.Label.IndexOf(name, System.StringComparison.OrdinalIgnoreCase) >= 0)
+            {
+                floater.gameObject.SetActive(true);
+            }
+            else
+            {
+                floater.gameObject.SetActive(false);
+            }
+        }
+    }
+}
