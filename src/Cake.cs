@@ -2,6 +2,13 @@ using Photon.Pun;
 using System.Collections;
 using UnityEngine;
 
+[System.Serializable]
+public class ShotTime
+{
+    public float time;
+    public float timeVariety;
+}
+
 public class Cake : MonoBehaviourPun
 {
     [SerializeField] private GameObject top;

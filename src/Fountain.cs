@@ -2,6 +2,15 @@ using System.Collections;
 using UnityEngine;
 using Photon.Pun;
 
+[System.Serializable]
+public class FountainStep
+{
+    public float delay;
+    public float minTime;
+    public float maxTime;
+    public ParticleSystem particle;
+}
+
 /// <summary>
 /// Networked fountain. The ignite call reaches every client, and each client burns its own fuse and
 /// runs the spray steps locally.

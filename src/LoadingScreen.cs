@@ -3,6 +3,12 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
+[System.Serializable]
+public class FunFact
+{
+    public Sprite background;
+}
+
 public class LoadingScreen : MonoBehaviourPunCallbacks
 {
     [SerializeField] 

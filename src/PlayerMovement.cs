@@ -2,6 +2,19 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+public enum FloorType
+{
+    Tile,
+    Grass
+}
+
+[System.Serializable]
+public class Footstep
+{
+    public FloorType floorType;
+    public AudioClip sound;
+}
+
 public class PlayerMovement : MonoBehaviour
 {
 

@@ -4,6 +4,35 @@ using Photon.Pun;
 using TMPro;
 using UnityEngine.UI;
 
+public enum FireworkType
+{
+    Cake,
+    Rocket,
+    Shell,
+    Firecracker,
+    Fountain,
+    Special,
+    Singleshot
+}
+
+public enum FireworkClass
+{
+    F1,
+    F2,
+    F3,
+    F4
+}
+
+[System.Serializable]
+public class FloaterInstantiated
+{
+    public GameObject prefab;
+    public FireworkType fireworkType;
+    public FireworkClass fireworkClass;
+    public Sprite icon;
+    public string name;
+}
+
 public class SpawnMenuHandler : MonoBehaviour
 {
     [SerializeField] private Canvas mainCanvas;
