@@ -162,7 +162,7 @@ namespace UnityEngine
                 if (rb.useGravity && rb.constraints != RigidbodyConstraints.FreezeAll) rb.velocity += gravity * dt;
                 rb.velocity += force / rb.mass * dt;
                 rb.angularVelocity += torque / rb.mass * dt;
-                var own = rb.GetComponents<Collider>().FirstOrDefault(c => !c.isTrigger);
+                var own = rb.transform.Hierarchy().SelectMany(t => t.GetComponents<Collider>()).FirstOrDefault(c => !c.isTrigger && c.attachedRigidbody == rb);
                 float before = own ? own.Min.y : rb.transform.position.y;
                 rb.transform.position += rb.velocity * dt;
                 float spin = rb.angularVelocity.magnitude * dt * Mathf.Rad2Deg;

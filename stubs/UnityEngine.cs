@@ -44,6 +44,7 @@ namespace UnityEngine
             objects.Clear(); pendingStart.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
             Lines.Clear(); labels.Clear(); shownLabels.Clear();
             Time.time = 0; Time.frameCount = 0; QuitRequested = false; sceneToLoad = null;
+            Random.InitState(0);
             Input.Reset(); Cursor.Reset(); LeanTween.Reset(); Physics.Reset();
             Photon.Pun.PhotonNetwork.Reset();
             Load(scene);
@@ -313,6 +314,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => transform.Hierarchy().Where(t => t.gameObject.activeInHierarchy).Select(t => t.GetComponent<T>()).FirstOrDefault(c => c != null);
         public T GetComponentInParent<T>()
         {
@@ -344,8 +346,8 @@ namespace UnityEngine
             if (destroyed) return;
             foreach (var t in transform.Hierarchy().Reverse().ToList())
             {
-                foreach (var c in t.gameObject.components.ToList()) c.DestroyNow();
-                t.gameObject.destroyed = true;
+                foreach (var c in t.gameObject.components.Skip(1).ToList()) c.DestroyNow();
+                t.gameObject.destroyed = t.destroyed = true;
                 Engine.objects.Remove(t.gameObject);
             }
             if (inScene) Engine.Show("destroyed " + name);
@@ -362,7 +364,7 @@ namespace UnityEngine
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-        internal T[] GetComponents<T>() => gameObject.components.OfType<T>().ToArray();
+        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
         public bool CompareTag(string t) => gameObject.CompareTag(t);
 
