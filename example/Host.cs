@@ -72,12 +72,14 @@ public static class Host
         {
             var m = c.GetType().GetMethods().FirstOrDefault(x => x.Name == member && x.GetParameters().Length == (arg == null ? 0 : 1));
             var p = c.GetType().GetProperty(member);
+            if (m == null && (p == null || !p.CanWrite)) continue;
             var type = m?.GetParameters().FirstOrDefault()?.ParameterType ?? p?.PropertyType;
             var value = arg == null ? null : Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
             try
             {
-                if (m != null) { m.Invoke(c, arg == null ? new object[0] : new[] { value }); return; }
-                if (p != null && p.CanWrite) { p.SetValue(c, value); return; }
+                if (m != null) m.Invoke(c, arg == null ? new object[0] : new[] { value });
+                else p.SetValue(c, value);
+                return;
             }
             catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
         }

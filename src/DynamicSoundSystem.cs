@@ -15,6 +15,7 @@ public class DynamicSoundSystem : MonoBehaviour
     public void PlaySound(GameObject obj)
     {
         Transform objectToCast = obj.transform;
+        raycastResults.Clear();
         //Raycast all directions from the player to calculate the shape of the cave
         raycastResults.Add(Raycast(objectToCast, Vector3.forward));
         raycastResults.Add(Raycast(objectToCast, Vector3.right));
@@ -28,8 +29,8 @@ public class DynamicSoundSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Despite the name, returns the arithmetic mean of every value in raycastResults. PlaySound
-    /// adds five values first, so the count is never zero on that path.
+    /// Despite the name, returns the arithmetic mean of the five rays PlaySound has just cast for
+    /// this sound, so the count is never zero on that path.
     /// </summary>
     private float CalculateMedian()
     {

@@ -43,8 +43,11 @@ public class FiringSystemController : MonoBehaviourPun
     IEnumerator FireModule(FiringSystemModule mod)
     {
         yield return new WaitForSeconds(mod.delay);
-        // mod.fs must be assigned. A 2 s delay here plus a 1 s module delay lights that module at
+        // An empty slot is skipped. A 2 s delay here plus a 1 s module delay lights that module at
         // 3 s.
-        mod.fs.Fire();
+        if (mod.fs != null)
+        {
+            mod.fs.Fire();
+        }
     }
 }

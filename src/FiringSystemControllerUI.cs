@@ -87,6 +87,7 @@ public class FiringSystemControllerUI : MonoBehaviourPun
         int name = curFiringSystem + 1;
         currentModuleText.text = "Firing System ID: " + name.ToString();
         moduleDelay.text = connectedFiringSystemController.getModuleByIndex(curFiringSystem).delay.ToString();
-        firingSystemID.text = connectedFiringSystemController.getModuleByIndex(curFiringSystem).fs.FiringSystemID.ToString();
+        FiringSystem fs = connectedFiringSystemController.getModuleByIndex(curFiringSystem).fs;
+        firingSystemID.text = fs != null ? fs.FiringSystemID.ToString() : "";
     }
 }

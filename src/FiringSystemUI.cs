@@ -41,6 +41,7 @@ public class FiringSystemUI : MonoBehaviourPun
 
     public void UI_OnShowConnectedFireworks()
     {
+        DisplayCurrentFireworks();
     }
 
     public void UI_OnFireButton()

@@ -305,6 +305,16 @@ public class GameManager : MonoBehaviourPunCallbacks
     }
 
     /// <summary>
+    /// Clears the Escape flag and hides the cursor, as a second Escape does.
+    /// </summary>
+    public void CloseEscapeMenu()
+    {
+        ESC = false;
+        Cursor.lockState = CursorLockMode.Locked;
+        Cursor.visible = false;
+    }
+
+    /// <summary>
     /// Unity calls this only when the object has a collider under the mouse.
     /// </summary>
     private void OnMouseDown() // method for mouse click event

@@ -6,7 +6,7 @@ public class PauseMenu : MonoBehaviour
 {
     public void UI_OnBackToGameClicked()
     {
-        GetComponent<Canvas>().enabled = false;
+        GameManager.gameManager.LocalPlayer.GetComponent<PlayerInteraction>().ClosePauseMenu();
     }
 
     public void UI_OnTutorialMenuClicked()

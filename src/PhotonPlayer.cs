@@ -25,6 +25,12 @@ public class PhotonPlayer : MonoBehaviourPun
             }
 
             playerCamera.SetActive(true);
+
+            // The sensitivity the options set before this player existed.
+            if (GameManager.gameManager.Menu != null)
+            {
+                playerCamera.GetComponent<LookWithMouse>().ChangeMouseSensitivity(GameManager.gameManager.Menu.GetComponent<Menu>().MouseSensitivity);
+            }
         }
     }
 

@@ -520,6 +520,20 @@ public class PlayerInteraction : MonoBehaviourPun
         }
     }
 
+    /// <summary>
+    /// Closes the pause menu as a second Esc does (for its Back to game button): look and the other
+    /// menus work again.
+    /// </summary>
+    public void ClosePauseMenu()
+    {
+        GameManager.gameManager.PauseMenu.enabled = false;
+        GameManager.gameManager.CloseEscapeMenu();
+
+        otherMenuEnabled = false;
+        playerLook.enabled = true;
+        Cursor.lockState = CursorLockMode.Locked;
+    }
+
     public void DisableConnectFireworksMode()
     {
         _isInConnectMode = false;

@@ -54,8 +54,8 @@ namespace UnityEngine
 
         static void Load(int scene)
         {
-            foreach (var go in objects.Where(o => o.transform.parent is null).ToList()) go.DestroyNow();
             loading = true;
+            foreach (var go in objects.Where(o => o.transform.parent is null).ToList()) go.DestroyNow();
             try { SceneBuilder(scene); }
             finally { loading = false; }
             Activate(objects.Where(o => o.transform.parent is null).ToList());
@@ -266,7 +266,7 @@ namespace UnityEngine
     public class GameObject : Object
     {
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
-        [NonSerialized] internal bool inScene;
+        [NonSerialized] internal bool inScene, dying;
         public string tag = "Untagged";
         public int layer;
         public bool activeSelf { get; internal set; } = true;
@@ -344,13 +344,14 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (destroyed) return;
+            dying = true;
             foreach (var t in transform.Hierarchy().Reverse().ToList())
             {
                 foreach (var c in t.gameObject.components.Skip(1).ToList()) c.DestroyNow();
                 t.gameObject.destroyed = t.destroyed = true;
                 Engine.objects.Remove(t.gameObject);
             }
-            if (inScene) Engine.Show("destroyed " + name);
+            if (inScene && !Engine.loading) Engine.Show("destroyed " + name);
             transform.SetParentRaw(null);
         }
     }
@@ -380,7 +381,7 @@ namespace UnityEngine
             gameObject.components.Remove(this);
             Engine.coroutines.RemoveAll(c => c.owner == this);
             Engine.invokes.RemoveAll(i => i.owner == this);
-            if (!(this is Transform) && !gameObject.destroyed && gameObject.inScene) Engine.Show($"removed {GetType().Name} from {name}");
+            if (!(this is Transform) && !gameObject.dying && Engine.Visible(this)) Engine.Show($"removed {GetType().Name} from {name}");
         }
     }
 

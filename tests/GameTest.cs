@@ -45,6 +45,12 @@ public abstract class GameTest : IDisposable
 
     protected static void SinglePlayer() => Do("wait 0.5", "ui Menu UI_OnSingleplayerClicked", "wait 1.5");
 
+    protected static void CreateRoom(string name, string password) =>
+        Do("wait 0.5", "ui Menu UI_EnableMenu 2", $"type RoomName {name}", $"type RoomPassword {password}", "ui Rooms CreateRoom", "wait 1.5");
+
+    /// <summary>Turns the body right (1) or left (-1) for the given time, at mouse speed 1.</summary>
+    protected static void Turn(float seconds, int direction) => Do($"axis \"Mouse X\" {direction}", $"wait {seconds}", "axis \"Mouse X\" 0");
+
     /// <summary>Turns the view down for the given time, at mouse speed 1.</summary>
     protected static void LookDown(float seconds) => Do("axis \"Mouse Y\" -1", $"wait {seconds}", "axis \"Mouse Y\" 0");
 
