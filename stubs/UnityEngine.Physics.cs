@@ -137,18 +137,16 @@ namespace UnityEngine
         internal static bool Stand(Collider self, float bottomBefore, float tolerance)
         {
             var root = self.transform.root;
+            float bottom = self.Min.y, top = float.NegativeInfinity;
             foreach (var c in Colliders())
             {
-                if (c.isTrigger || c.transform.root == root) continue;
-                float top = c.Max.y, bottom = self.Min.y;
                 bool above = self.Min.x <= c.Max.x && c.Min.x <= self.Max.x && self.Min.z <= c.Max.z && c.Min.z <= self.Max.z;
-                if (above && bottom < top && bottomBefore >= top - tolerance)
-                {
-                    self.transform.position += new Vector3(0, top - bottom, 0);
-                    return true;
-                }
+                if (!c.isTrigger && c.transform.root != root && above && bottom < c.Max.y && bottomBefore >= c.Max.y - tolerance)
+                    top = MathF.Max(top, c.Max.y);
             }
-            return false;
+            if (top == float.NegativeInfinity) return false;
+            self.transform.position += new Vector3(0, top - bottom, 0);
+            return true;
         }
 
         /// <summary>One fixed step: forces, gravity, motion, resting, then trigger messages.</summary>

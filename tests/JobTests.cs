@@ -167,4 +167,205 @@ public class JobTests : GameTest
         Assert.False(rocket);
         Assert.True(Find("Burst").transform.position.y > 10);
     }
+
+    [Fact]
+    public void MortarLaunchesALitShellAndTheCrackersInside()
+    {
+        SinglePlayer();
+        LookDown(0.5f);
+        var mortar = Spawn("Specials", "Mortar", "Mortar");
+        Turn(0.45f, 1);
+        var shell = Spawn("Shells", "Peony Shell", "Shell");
+        Turn(0.45f, 1);
+        var cracker = Spawn("Firecrackers", "Firecracker", "Firecracker");
+        cracker.transform.position = mortar.transform.position + new Vector3(0, 0.5f, 0);
+        shell.transform.position = mortar.transform.position + new Vector3(0, 1, 0);
+        Do("wait 1");
+        Assert.Same(shell.GetComponent<Pellet>(), Field(mortar.GetComponent<Mortar>(), "_shellInside"));
+        GameManager.gameManager.CheckFirework.LightFirework(mortar.transform);
+        Do("wait 1.6");
+        Assert.True(Saw("particles started LaunchSmoke of Mortar(Clone)"));
+        Assert.True(shell.transform.position.y > 3 && cracker.GetComponent<Rigidbody>().velocity.y > 0);
+        Assert.Null(Field(mortar.GetComponent<Mortar>(), "_shellInside"));
+        Do("wait 3");
+        Assert.True(Saw("sound BurstSound of Shell(Clone) (Boom)") && Saw("sound BangSound of Firecracker(Clone) (Bang)"));
+    }
+
+    [Fact]
+    public void RocketTubeSeatsTheRocketHeldThroughTheActionMenu()
+    {
+        SinglePlayer();
+        LookDown(0.5f);
+        var tube = Spawn("Specials", "Rocket Tube", "RocketTube");
+        Turn(0.45f, 1);
+        var rocket = Spawn("Rockets", "Sky Rocket", "Rocket");
+        Do("key Tab", "ui ActionMenu UI_InsertFunction", "key Tab");
+        Assert.True(GameManager.gameManager.IsHoldingFireworkIcon.gameObject.activeSelf);
+        Turn(0.45f, -1);
+        Do("mouse 1");
+        Assert.Equal(0, Vector3.Distance(tube.transform.position + new Vector3(0, 0.1f, 0), rocket.transform.position), 3);
+        Assert.False(GameManager.gameManager.IsHoldingFireworkIcon.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void FiringSystemConnectsFireworksToModulesAndFiresThemAfterTheirDelay()
+    {
+        SinglePlayer();
+        LookDown(0.5f);
+        var system = Spawn("Specials", "Firing System", "FiringSystem").GetComponent<FiringSystem>();
+        Assert.Equal("001", Find("IDText").GetComponent<TMPro.TMP_Text>().text);
+        Turn(0.45f, 1);
+        var cake = Spawn("Cakes", "Party Cake", "Cake");
+        Turn(0.45f, -1);
+        Do("key E", "ui FiringSystemMenu NextModule", "ui FiringSystemMenu UI_OnModuleDelayUpdate 1", "ui FiringSystemMenu UI_OnConnectButton", "key E");
+        Assert.False(GameManager.gameManager.FiringSystem.enabled);
+        Assert.True(GameManager.gameManager.ConnectingFireworksMessage.activeSelf);
+        Turn(0.45f, 1);
+        Do("mouse 1");
+        Assert.Equal(new[] { cake }, system.getModuleByIndex(1).connectedFireworks);
+        Turn(0.45f, -1);
+        Do("key E", "ui FiringSystemMenu UI_OnShowConnectedFireworks", "ui FiringSystemMenu UI_OnFireButton", "wait 0.9");
+        Assert.Equal(2, Count("text Info of ConnectedFireworkSprite(Clone): Module: 2\\nDelay: 1"));
+        Assert.False(Saw("hidden Top"));
+        Do("wait 0.3");
+        Assert.True(Saw("hidden Top") && Saw("spawned CakeStar(Clone)"));
+    }
+
+    [Fact]
+    public void FiringSystemControllerFiresEachSystemAfterItsSlotDelay()
+    {
+        SinglePlayer();
+        LookDown(0.5f);
+        Spawn("Specials", "Firing System Controller", "FiringSystemController");
+        Turn(0.45f, 1);
+        var system = Spawn("Specials", "Firing System", "FiringSystem").GetComponent<FiringSystem>();
+        Turn(0.45f, 1);
+        system.getModuleByIndex(0).AddFirework(Spawn("Cakes", "Party Cake", "Cake"));
+        Turn(0.9f, -1);
+        Do("key E", "ui FiringSystemControllerMenu UI_OnFiringSystemUpdate 1", "ui FiringSystemControllerMenu UI_OnModuleDelayUpdate 1",
+            "ui FiringSystemControllerMenu NextModule");
+        Assert.Equal("", Find("FiringSystemID").GetComponent<TMPro.TMP_InputField>().text);
+        Do("ui FiringSystemControllerMenu BackModule");
+        Assert.Equal("1", Find("FiringSystemID").GetComponent<TMPro.TMP_InputField>().text);
+        Do("ui FiringSystemControllerMenu UI_OnFireButton", "wait 0.9");
+        Assert.False(Saw("hidden Top"));
+        Do("wait 0.3");
+        Assert.True(Saw("hidden Top"));
+        Assert.False(Saw("exception"));
+    }
+
+    [Fact]
+    public void PlayerWalksSprintsJumpsFliesLooksAndHearsTheFloor()
+    {
+        SinglePlayer();
+        Do("axis Vertical 1", "wait 1");
+        Assert.InRange(Player.transform.position.z, 6, 8);
+        Assert.True(Saw("sound Footsteps of Player(Clone) (GrassStep)"));
+        Do("hold LeftShift", "wait 0.5", "axis Vertical 0", "release LeftShift");
+        Assert.InRange(Player.transform.position.z, 12, 14);
+        Assert.True(Saw("sound Footsteps of Player(Clone) (TileStep)"));
+        Do("key Space", "wait 0.2");
+        Assert.True(Player.transform.position.y > 1.5f);
+        Do("wait 1.5");
+        Assert.Equal(1.01f, Player.transform.position.y, 2);
+        Turn(0.5f, 1);
+        Assert.Equal(50, Player.transform.eulerAngles.y, 0);
+        Do("key V", "axis \"Mouse Y\" 1", "wait 0.5", "axis \"Mouse Y\" 0", "axis Vertical 1", "wait 0.5", "axis Vertical 0", "wait 0.5");
+        Assert.True(Player.transform.position.y > 3);
+        Do("key F", "hold X", "wait 0.3");
+        Assert.True(Saw("light on Flashlight of Player(Clone)"));
+        Assert.Equal(10, Player.GetComponentInChildren<Camera>().fieldOfView);
+        Do("release X", "wait 0.3");
+        Assert.Equal(60, Player.GetComponentInChildren<Camera>().fieldOfView);
+    }
+
+    [Fact]
+    public void HandlingPicksUpCarriesRotatesDropsFreezesEmptiesAndClears()
+    {
+        SinglePlayer();
+        LookDown(0.3f);
+        var pack = Spawn("Firecrackers", "Firecracker Pack", "FirecrackerPack");
+        var body = pack.GetComponent<Rigidbody>();
+        Do("key Tab");
+        Assert.True(body.isKinematic);
+        Do("key Tab", "key K", "key C");
+        Assert.False(body.isKinematic);
+        Assert.All(All<Firecracker>(), c => Assert.True(c.transform.parent == null && c.GetComponent<FixedJoint>() == null));
+        Assert.DoesNotContain(All<UnityEngine.VFX.VisualEffect>(), v => v.isActiveAndEnabled);
+        Do("mouse 0", "wait 0.5");
+        Assert.Equal(RigidbodyConstraints.FreezeAll, body.constraints);
+        Assert.True(pack.transform.position.y > 0.4f);
+        Do("axis \"Mouse ScrollWheel\" 1", "wait 0.1", "axis \"Mouse ScrollWheel\" 0", "hold R", "axis \"Mouse X\" 1", "wait 0.2");
+        Assert.False(Player.GetComponentInChildren<LookWithMouse>().enabled);
+        Do("axis \"Mouse X\" 0", "release R", "mouse 0", "wait 1");
+        Assert.True(Player.GetComponentInChildren<LookWithMouse>().enabled);
+        Assert.True((float)Field(Player.GetComponent<PlayerInteraction>(), "curDistance") > 2);
+        Assert.NotEqual(0, pack.transform.eulerAngles.y);
+        Assert.Equal(RigidbodyConstraints.None, body.constraints);
+        Assert.InRange(pack.transform.position.y, 0, 0.11f);
+    }
+
+    [Fact]
+    public void ALighterAndABurningFountainLightWhatTheyTouch()
+    {
+        SinglePlayer();
+        LookDown(0.5f);
+        var rocket = Spawn("Rockets", "Sky Rocket", "Rocket");
+        Turn(0.45f, 1);
+        Spawn("Specials", "Lighter", "Lighter");
+        Do("mouse 0");
+        Turn(0.45f, -1);
+        Do("wait 0.5");
+        Assert.True((bool)Field(rocket.GetComponent<Rocket>(), "_isIgnited"));
+        Turn(0.9f, 1);
+        var fountain = Spawn("Fountains", "Silver Fountain", "Fountain");
+        Turn(0.2f, 1);
+        var cracker = Spawn("Firecrackers", "Firecracker", "Firecracker");
+        GameManager.gameManager.CheckFirework.LightFirework(fountain.transform);
+        Do("wait 1.6");
+        Assert.True(Saw("shown LightingObject"));
+        Assert.True((bool)Field(cracker.GetComponent<Firecracker>(), "_isIgnited"));
+    }
+
+    [Fact]
+    public void PauseMenuReturnsToTheGameGoesToTheMenuAndQuits()
+    {
+        SinglePlayer();
+        var look = Player.GetComponentInChildren<LookWithMouse>();
+        Do("key Escape");
+        Assert.True(GameManager.gameManager.PauseMenu.enabled);
+        Assert.False(look.enabled);
+        Do("ui PauseMenu UI_OnBackToGameClicked");
+        Assert.False(GameManager.gameManager.PauseMenu.enabled);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        Turn(0.3f, 1);
+        Assert.Equal(30, Player.transform.eulerAngles.y, 0);
+        Do("key Escape");
+        Assert.True(GameManager.gameManager.PauseMenu.enabled);
+        Do("ui PauseMenu UI_OnQuitButtonClicked", "ui PauseMenu UI_OnGoToMenuClicked");
+        Assert.True(Engine.QuitRequested);
+        Assert.True(GameManager.gameManager.Menu.GetComponent<Canvas>().enabled);
+        Assert.False(PhotonNetwork.InRoom);
+    }
+
+    [Fact]
+    public void AnExplosionShapesTheReverbAndHighPassOfTheSound()
+    {
+        SinglePlayer();
+        LookDown(0.5f);
+        Spawn("Firecrackers", "Firecracker", "Firecracker");
+        Do("key E", "wait 1.6");
+        Assert.True(Saw("sound BangSound of Firecracker(Clone) (Bang)"));
+        var reverb = Player.GetComponentInChildren<AudioReverbFilter>();
+        Assert.InRange(reverb.decayTime, 10, 20);
+        Assert.Equal(0.1f, reverb.decayHFRatio);
+    }
+
+    [Fact]
+    public void TickMoverSpinsAndShowsTheFrameIdOnEachNetTick()
+    {
+        Do("wait 1");
+        Assert.Equal("16", Find("TickText").GetComponent<TextMesh>().text);
+        Assert.Equal(14.4f, Find("TickMover").transform.eulerAngles.z, 1);
+    }
 }
