@@ -28,6 +28,10 @@ public abstract class GameTest : IDisposable
 
     protected static bool Saw(string text) => Engine.Lines.Any(l => l.Contains(text));
 
+    /// <summary>The game time of the first line that contains text.</summary>
+    protected static float At(string text) =>
+        float.Parse(Engine.Lines.First(l => l.Contains(text)).Substring(1).Split(']')[0], System.Globalization.CultureInfo.InvariantCulture);
+
     protected static int Count(string text) => Engine.Lines.Count(l => l.Contains(text));
 
     protected static GameObject Player => GameManager.gameManager.LocalPlayer;
