@@ -344,8 +344,9 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (destroyed) return;
-            dying = true;
-            foreach (var t in transform.Hierarchy().Reverse().ToList())
+            var all = transform.Hierarchy().Reverse().ToList();
+            foreach (var t in all) t.gameObject.dying = true;
+            foreach (var t in all)
             {
                 foreach (var c in t.gameObject.components.Skip(1).ToList()) c.DestroyNow();
                 t.gameObject.destroyed = t.destroyed = true;
