@@ -18,7 +18,6 @@ namespace Photon.Realtime
         public bool IsLocal { get; internal set; }
         public object TagObject { get; set; }
         public bool IsMasterClient => PhotonNetwork.CurrentRoom?.MasterClientId == ActorNumber;
-        public override string ToString() => $"#{ActorNumber:00} '{NickName}'";
     }
 
     public class RoomOptions

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None, Space, Return, Escape, Tab, LeftShift, Backspace,
+        None, Space, Return, Escape, Tab, LeftShift,
         A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
     }
 
@@ -38,7 +38,7 @@ namespace UnityEngine
         internal static void Reset() { held.Clear(); EndFrame(); axes.Clear(); }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {
@@ -218,14 +218,11 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        readonly Dictionary<string, float> values = new Dictionary<string, float>();
         public bool SetFloat(string name, float value)
         {
-            values[name] = value;
             Engine.Show($"mixer {name} = {value:0.##}");
             return true;
         }
-        public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
     }
 }
 
