@@ -310,7 +310,6 @@ public class GameManager : MonoBehaviourPunCallbacks
     public void CloseEscapeMenu()
     {
         ESC = false;
-        Cursor.lockState = CursorLockMode.Locked;
         Cursor.visible = false;
     }
 

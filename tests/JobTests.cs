@@ -337,11 +337,11 @@ public class JobTests : GameTest
         Assert.False(look.enabled);
         Do("ui PauseMenu UI_OnBackToGameClicked");
         Assert.False(GameManager.gameManager.PauseMenu.enabled);
-        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        Assert.True(Cursor.lockState == CursorLockMode.Locked && !Cursor.visible);
         Turn(0.3f, 1);
         Assert.Equal(30, Player.transform.eulerAngles.y, 0);
         Do("key Escape");
-        Assert.True(GameManager.gameManager.PauseMenu.enabled);
+        Assert.True(GameManager.gameManager.PauseMenu.enabled && Cursor.visible);
         Do("ui PauseMenu UI_OnQuitButtonClicked", "ui PauseMenu UI_OnGoToMenuClicked");
         Assert.True(Engine.QuitRequested);
         Assert.True(GameManager.gameManager.Menu.GetComponent<Canvas>().enabled);
