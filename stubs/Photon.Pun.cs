@@ -242,7 +242,7 @@ namespace Photon.Pun
                     view.ownerActor = LocalPlayer.ActorNumber;
                 }
             instantiated.Add(go);
-            Engine.Activate(new[] { go });
+            go.Refresh();
             return go;
         }
 

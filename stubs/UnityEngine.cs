@@ -58,13 +58,7 @@ namespace UnityEngine
             foreach (var go in objects.Where(o => o.transform.parent is null).ToList()) go.DestroyNow();
             try { SceneBuilder(scene); }
             finally { loading = false; }
-            Activate(objects.Where(o => o.transform.parent is null).ToList());
-        }
-
-        /// <summary>Wakes the scripts of objects built while loading or cloned by Instantiate.</summary>
-        internal static void Activate(IEnumerable<GameObject> roots)
-        {
-            foreach (var root in roots) root.Refresh();
+            foreach (var root in objects.Where(o => o.transform.parent is null).ToList()) root.Refresh();
         }
 
         public static void Run(float seconds)
