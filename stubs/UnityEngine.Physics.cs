@@ -76,7 +76,7 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        static IEnumerable<Collider> Colliders() =>
+        static List<Collider> Colliders() =>
             Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<Collider>().ToList();
 
         internal static void Reset() => touching.Clear();
@@ -171,7 +171,7 @@ namespace UnityEngine
                     rb.angularVelocity *= 0.9f;
                 }
             }
-            var all = Colliders().ToList();
+            var all = Colliders();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < all.Count; i++)
                 for (int j = i + 1; j < all.Count; j++)
