@@ -242,7 +242,7 @@ namespace UnityEngine.VFX
 {
     public class VisualEffect : Behaviour
     {
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        Dictionary<string, float> floats = new Dictionary<string, float>();
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0;
         public void SetFloat(string name, float value) => floats[name] = value;
         public void Play() => Engine.Show("effect started " + Engine.Describe(this));

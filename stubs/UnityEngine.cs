@@ -241,6 +241,7 @@ namespace UnityEngine
                     var list = (IList)Activator.CreateInstance(v.GetType());
                     foreach (var e in l) list.Add(CopyValue(e, map));
                     return list;
+                case IDictionary d: return Activator.CreateInstance(v.GetType(), d);
             }
             var type = v.GetType();
             if (type.IsClass && type != typeof(string) && (type.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(type))

@@ -36,6 +36,7 @@ public class RuleTests : GameTest
         Assert.False(shell.activeSelf);
         Do("wait 10");
         Assert.False(shell);
+        Assert.Equal(3 + 2, At("destroyed Burst") - At("sound BurstSound of SubStar1"), 1);
     }
 
     [Fact]
