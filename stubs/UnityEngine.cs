@@ -67,19 +67,19 @@ namespace UnityEngine
             for (int i = 0; i < frames && !QuitRequested; i++) Step();
         }
 
-        /// <summary>One frame: physics step, network messages, Start, Update, coroutines, invokes, tweens, OnGUI, destroys, scene load.</summary>
+        /// <summary>One frame: Start, physics step, network messages, Update, coroutines, invokes, tweens, OnGUI, destroys, scene load.</summary>
         public static void Step()
         {
             Time.time += Time.deltaTime;
             Time.frameCount++;
-            Physics.Simulate(Time.fixedDeltaTime);
-            Photon.Pun.Simple.NetMasterCallbacks.PostSimulate();
-            Photon.Pun.PhotonNetwork.Dispatch();
             foreach (var mb in pendingStart.ToList())
             {
                 pendingStart.Remove(mb);
                 if (mb.Running) { mb.started = true; Call(mb, "Start"); }
             }
+            Physics.Simulate(Time.fixedDeltaTime);
+            Photon.Pun.Simple.NetMasterCallbacks.PostSimulate();
+            Photon.Pun.PhotonNetwork.Dispatch();
             foreach (var mb in Behaviours().ToList())
                 if (mb.Running && mb.started) Call(mb, "Update");
             foreach (var co in coroutines.ToList()) co.Resume();

@@ -319,12 +319,14 @@ public class JobTests : GameTest
         Assert.True((bool)Field(rocket.GetComponent<Rocket>(), "_isIgnited"));
         Turn(0.9f, 1);
         var fountain = Spawn("Fountains", "Silver Fountain", "Fountain");
-        Turn(0.2f, 1);
-        var cracker = Spawn("Firecrackers", "Firecracker", "Firecracker");
         GameManager.gameManager.CheckFirework.LightFirework(fountain.transform);
         Do("wait 1.6");
         Assert.True(Saw("shown LightingObject"));
+        Turn(0.2f, 1);
+        var cracker = Spawn("Firecrackers", "Firecracker", "Firecracker");
+        Do("wait 0.1");
         Assert.True((bool)Field(cracker.GetComponent<Firecracker>(), "_isIgnited"));
+        Assert.False(Saw("exception"));
     }
 
     [Fact]
