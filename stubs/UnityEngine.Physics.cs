@@ -133,7 +133,7 @@ namespace UnityEngine
         static bool Overlap(Collider a, Collider b) =>
             a.Min.x <= b.Max.x && b.Min.x <= a.Max.x && a.Min.y <= b.Max.y && b.Min.y <= a.Max.y && a.Min.z <= b.Max.z && b.Min.z <= a.Max.z;
 
-        /// <summary>Puts a collider that moved down through the top of a solid box back on that top.</summary>
+        /// <summary>Puts a collider that moved down through the top of a solid box back on that top, with its body.</summary>
         internal static bool Stand(Collider self, float bottomBefore, float tolerance)
         {
             var root = self.transform.root;
@@ -145,7 +145,7 @@ namespace UnityEngine
                     top = MathF.Max(top, c.Max.y);
             }
             if (top == float.NegativeInfinity) return false;
-            self.transform.position += new Vector3(0, top - bottom, 0);
+            (self.attachedRigidbody is Rigidbody rb ? rb.transform : self.transform).position += new Vector3(0, top - bottom, 0);
             return true;
         }
 
