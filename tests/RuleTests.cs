@@ -21,6 +21,10 @@ public class RuleTests : GameTest
         Assert.Equal(3, Count("sound LaunchSound of Cake(Clone) (Thump)"));
         Assert.Equal(3, Count("spawned CakeStar(Clone)"));
         Assert.True((bool)Field(cake.GetComponent<Cake>(), "_isLit"));
+        Assert.InRange(All<CakeLaunchLight>().Max(l => l.GetComponent<Light>().intensity), 0, 0.5f);
+        Do("wait 2");
+        Assert.Equal(3, Count("destroyed LaunchLight"));
+        Assert.Equal(2, At("destroyed LaunchLight") - At("spawned LaunchSmoke(Clone)"), 1);
     }
 
     [Fact]
