@@ -92,12 +92,12 @@ public class FiringSystem : MonoBehaviourPun
     IEnumerator FireModule(Module mod)
     {
         yield return new WaitForSeconds(mod.delay);
-        foreach (GameObject f in mod.connectedFireworks)
+        foreach (GameObject f in mod.connectedFireworks.ToArray())
         {
             if (f == null)
             {
                 mod.RemoveFirework(f);
-                break;
+                continue;
             }
 
             // Each firework is lit without its fuse delay. The module delay is the only timing.

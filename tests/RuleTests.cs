@@ -124,19 +124,29 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void AFireworkConnectedAgainIsRemovedFromItsModule()
+    public void AFireworkConnectedAgainIsRemovedAndAGoneOneIsDroppedWhileTheRestOfItsModuleFires()
     {
         SinglePlayer();
         LookDown(0.5f);
         var system = Spawn("Specials", "Firing System", "FiringSystem").GetComponent<FiringSystem>();
         Turn(0.45f, 1);
-        Spawn("Cakes", "Party Cake", "Cake");
-        Turn(0.45f, -1);
+        var rocket = Spawn("Rockets", "Sky Rocket", "Rocket");
+        Turn(0.45f, 1);
+        var cake = Spawn("Cakes", "Party Cake", "Cake");
+        Turn(0.9f, -1);
         Do("key E", "ui FiringSystemMenu UI_OnConnectButton", "key E");
         Turn(0.45f, 1);
         Do("mouse 1");
-        Assert.Single(system.getModuleByIndex(0).connectedFireworks);
-        Do("mouse 1");
-        Assert.Empty(system.getModules().SelectMany(m => m.connectedFireworks));
+        Turn(0.45f, 1);
+        Do("mouse 1", "mouse 1");
+        Assert.Equal(new[] { rocket }, system.getModules().SelectMany(m => m.connectedFireworks));
+        Do("mouse 1", "key Escape");
+        Turn(0.45f, -1);
+        Do("key E", "wait 5");
+        Assert.False(rocket);
+        Turn(0.45f, -1);
+        Do("key E", "ui FiringSystemMenu UI_OnFireButton", "wait 0.1");
+        Assert.True(Saw("hidden Top"));
+        Assert.Equal(new[] { cake }, system.getModuleByIndex(0).connectedFireworks);
     }
 }
