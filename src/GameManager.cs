@@ -305,12 +305,11 @@ public class GameManager : MonoBehaviourPunCallbacks
     }
 
     /// <summary>
-    /// Clears the Escape flag and hides the cursor, as a second Escape does.
+    /// Clears the Escape flag, so the next Escape opens the pause menu with the cursor shown.
     /// </summary>
     public void CloseEscapeMenu()
     {
         ESC = false;
-        Cursor.visible = false;
     }
 
     /// <summary>

@@ -19,6 +19,7 @@ public class PauseMenu : MonoBehaviour
     {
         GameManager gameManager = GameManager.gameManager;
         PhotonNetwork.LeaveRoom();
+        gameManager.CloseEscapeMenu();
         gameManager.Menu.GetComponent<Canvas>().enabled = true;
         foreach (GameObject menu in gameManager.SpawnMenuHandler.Menus)
         {

@@ -532,6 +532,7 @@ public class PlayerInteraction : MonoBehaviourPun
         otherMenuEnabled = false;
         playerLook.enabled = true;
         Cursor.lockState = CursorLockMode.Locked;
+        Cursor.visible = false;
     }
 
     public void DisableConnectFireworksMode()

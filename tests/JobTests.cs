@@ -347,10 +347,13 @@ public class JobTests : GameTest
         Assert.Equal(30, Player.transform.eulerAngles.y, 0);
         Do("key Escape");
         Assert.True(GameManager.gameManager.PauseMenu.enabled && Cursor.visible);
-        Do("ui PauseMenu UI_OnQuitButtonClicked", "ui PauseMenu UI_OnGoToMenuClicked");
-        Assert.True(Engine.QuitRequested);
-        Assert.True(GameManager.gameManager.Menu.GetComponent<Canvas>().enabled);
+        Do("ui PauseMenu UI_OnGoToMenuClicked");
+        Assert.True(GameManager.gameManager.Menu.GetComponent<Canvas>().enabled && Cursor.visible);
         Assert.False(PhotonNetwork.InRoom);
+        Do("wait 1", "ui Menu UI_OnSingleplayerClicked", "wait 1.5", "key Escape");
+        Assert.True(GameManager.gameManager.PauseMenu.enabled && Cursor.visible);
+        Do("ui PauseMenu UI_OnQuitButtonClicked");
+        Assert.True(Engine.QuitRequested);
     }
 
     [Fact]
