@@ -209,6 +209,11 @@ public class PlayerInteraction : MonoBehaviourPun
 
                 otherMenuEnabled = true;
                 FreezeCurrentObject();
+                if (!_canPickUp)
+                {
+                    _canPickUp = true;
+                    _pickedUpObject.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.None;
+                }
                 _pickedUpObject = null;
                 disablePickup = !disablePickup;
                 playerLook.enabled = false;

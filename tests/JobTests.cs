@@ -298,7 +298,9 @@ public class JobTests : GameTest
         Do("mouse 0", "wait 0.5");
         Assert.Equal(RigidbodyConstraints.FreezeAll, body.constraints);
         Assert.True(pack.transform.position.y > 0.4f);
-        Do("axis \"Mouse ScrollWheel\" 1", "wait 0.1", "axis \"Mouse ScrollWheel\" 0", "hold R", "axis \"Mouse X\" 1", "wait 0.2");
+        Do("key Tab");
+        Assert.True(body.isKinematic && body.constraints == RigidbodyConstraints.None);
+        Do("key Tab", "mouse 0", "axis \"Mouse ScrollWheel\" 1", "wait 0.1", "axis \"Mouse ScrollWheel\" 0", "hold R", "axis \"Mouse X\" 1", "wait 0.2");
         Assert.False(Player.GetComponentInChildren<LookWithMouse>().enabled);
         Do("axis \"Mouse X\" 0", "release R", "mouse 0", "wait 1");
         Assert.True(Player.GetComponentInChildren<LookWithMouse>().enabled);
@@ -306,6 +308,7 @@ public class JobTests : GameTest
         Assert.NotEqual(0, pack.transform.eulerAngles.y);
         Assert.Equal(RigidbodyConstraints.None, body.constraints);
         Assert.InRange(pack.transform.position.y, 0, 0.11f);
+        Assert.False(Saw("exception"));
     }
 
     [Fact]
