@@ -13,6 +13,8 @@ namespace UnityEngine
         public Vector3 center;
         internal virtual Vector3 Size => Vector3.one;
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        /// <summary>What moves with this collider: its rigidbody's object, or its own when it has none.</summary>
+        internal Transform Body => attachedRigidbody is Rigidbody rb && rb ? rb.transform : transform;
         internal Vector3 Min => transform.position + center - Size / 2;
         internal Vector3 Max => transform.position + center + Size / 2;
         internal bool Live => !destroyed && gameObject.inScene && gameObject.activeInHierarchy;
@@ -68,7 +70,7 @@ namespace UnityEngine
         public float distance;
         public Collider collider;
         /// <summary>The hit rigidbody's transform, or the collider's when it has none, as in Unity.</summary>
-        public Transform transform => collider.attachedRigidbody is Rigidbody rb && rb ? rb.transform : collider.transform;
+        public Transform transform => collider.Body;
     }
 
     public static class Physics
@@ -145,7 +147,7 @@ namespace UnityEngine
                     top = MathF.Max(top, c.Max.y);
             }
             if (top == float.NegativeInfinity) return false;
-            (self.attachedRigidbody is Rigidbody rb ? rb.transform : self.transform).position += new Vector3(0, top - bottom, 0);
+            self.Body.position += new Vector3(0, top - bottom, 0);
             return true;
         }
 
