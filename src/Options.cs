@@ -14,6 +14,7 @@ public class Options : MonoBehaviourPunCallbacks
     [SerializeField] private Slider sensitivity;
     [SerializeField] private Slider volume;
     [SerializeField] private Slider chatS;
+    private int _regionToConnect = -1;
 
     public void Start()
     {
@@ -205,7 +206,13 @@ public class Options : MonoBehaviourPunCallbacks
             networkInfo.text = "You're currently in a room. Leave to change this option.";
             return;
         }
-        PhotonNetwork.Disconnect();
+        if (PhotonNetwork.IsConnected)
+        {
+            // Connecting is refused until the disconnect is done, so OnDisconnected comes back here.
+            _regionToConnect = index;
+            PhotonNetwork.Disconnect();
+            return;
+        }
         switch (index)
         {
             case 0:
@@ -255,6 +262,16 @@ public class Options : MonoBehaviourPunCallbacks
 
 
     
+
+    public override void OnDisconnected(DisconnectCause cause)
+    {
+        if (_regionToConnect != -1)
+        {
+            int region = _regionToConnect;
+            _regionToConnect = -1;
+            UI_ChangeRegion(region);
+        }
+    }
 
     public override void OnConnected()
     {

@@ -81,7 +81,7 @@ namespace Photon.Pun
 
     public static class PhotonNetwork
     {
-        enum State { Disconnected, Master, Lobby, Joined }
+        enum State { Disconnected, Disconnecting, Master, Lobby, Joined }
         static State state;
         static bool offline;
         static string region;
@@ -95,6 +95,8 @@ namespace Photon.Pun
         public static Player LocalPlayer { get; private set; } = new Player { IsLocal = true };
         public static Room CurrentRoom { get; private set; }
         public static bool InRoom => CurrentRoom != null;
+        /// <summary>True offline, and from a connect until its disconnect is done.</summary>
+        public static bool IsConnected => offline || state != State.Disconnected;
         public static bool IsMasterClient => InRoom && CurrentRoom.MasterClientId == LocalPlayer.ActorNumber;
         public static string CloudRegion => region == null ? null : region + "/*";
         public static string NickName { get => LocalPlayer.NickName; set => LocalPlayer.NickName = value; }
@@ -111,9 +113,10 @@ namespace Photon.Pun
 
         internal static void Callback(Action<MonoBehaviourPunCallbacks> call) => queue.Add(call);
 
-        /// <summary>Delivers the callbacks raised during the last frame.</summary>
+        /// <summary>Completes a disconnect asked for during the last frame and delivers the callbacks raised then.</summary>
         internal static void Dispatch()
         {
+            if (state == State.Disconnecting) state = State.Disconnected;
             var now = queue;
             queue = new List<Action<MonoBehaviourPunCallbacks>>();
             foreach (var call in now)
@@ -143,9 +146,9 @@ namespace Photon.Pun
 
         public static void Disconnect()
         {
-            if (state == State.Disconnected && !offline) return;
+            if (!offline && state <= State.Disconnecting) return;
             LeaveCurrentRoom();
-            state = State.Disconnected;
+            state = State.Disconnecting;
             offline = false;
             Callback(c => c.OnDisconnected(DisconnectCause.DisconnectByClientLogic));
         }

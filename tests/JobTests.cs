@@ -121,7 +121,7 @@ public class JobTests : GameTest
     public void OptionsAreAppliedSavedAndReachThePlayersLook()
     {
         Do("wait 0.5", "ui Menu UI_EnableMenu 1", "ui Volume value 0.5", "ui Sensitivity value 250", "ui Quality value 2",
-            "ui Resolution value 4", "ui ChatSize value 1.5", "ui Region value 11");
+            "ui Resolution value 4", "ui ChatSize value 1.5", "ui Region value 11", "wait 0.1");
         Assert.True(Saw("mixer Volume = -6.02") && Saw("quality level 2") && Saw("resolution 1280x720"));
         Assert.Equal(1.5f, Find("Chat").transform.localScale.x);
         Assert.Equal("us/*", PhotonNetwork.CloudRegion);
