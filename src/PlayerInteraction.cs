@@ -339,7 +339,7 @@ public class PlayerInteraction : MonoBehaviourPun
                         rb.velocity = Vector3.zero;
                         rb.angularVelocity = Vector3.zero;
                         _pickedUpObject.GetComponent<PhotonView>().RequestOwnership();
-                        rb.constraints = RigidbodyConstraints.FreezeAll;
+                        rb.constraints = RigidbodyConstraints.FreezeRotation;
                     }
                 }
                 else

@@ -39,7 +39,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }
+    public enum RigidbodyConstraints { None = 0, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
 
     public class Rigidbody : Component
     {
@@ -159,14 +159,16 @@ namespace UnityEngine
                 Vector3 force = rb.force, torque = rb.torque;
                 rb.force = rb.torque = Vector3.zero;
                 if (rb.isKinematic || rb.GetComponent<FixedJoint>() != null) continue;
-                if (rb.useGravity && rb.constraints != RigidbodyConstraints.FreezeAll) rb.velocity += gravity * dt;
+                // Frozen position: neither gravity nor velocity moves it. Frozen rotation: no spin.
+                if ((rb.constraints & RigidbodyConstraints.FreezePosition) == RigidbodyConstraints.FreezePosition) continue;
+                if (rb.useGravity) rb.velocity += gravity * dt;
                 rb.velocity += force / rb.mass * dt;
                 rb.angularVelocity += torque / rb.mass * dt;
                 var own = rb.transform.Hierarchy().SelectMany(t => t.GetComponents<Collider>()).FirstOrDefault(c => !c.isTrigger && c.attachedRigidbody == rb);
                 float before = own ? own.Min.y : rb.transform.position.y;
                 rb.transform.position += rb.velocity * dt;
                 float spin = rb.angularVelocity.magnitude * dt * Mathf.Rad2Deg;
-                if (spin > 0) rb.transform.rotation = Quaternion.AngleAxis(spin, rb.angularVelocity) * rb.transform.rotation;
+                if (spin > 0 && (rb.constraints & RigidbodyConstraints.FreezeRotation) == 0) rb.transform.rotation = Quaternion.AngleAxis(spin, rb.angularVelocity) * rb.transform.rotation;
                 if (own && rb.velocity.y <= 0 && Stand(own, before, 0.05f))
                 {
                     rb.velocity = new Vector3(rb.velocity.x * 0.9f, 0, rb.velocity.z * 0.9f);

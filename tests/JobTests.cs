@@ -296,7 +296,7 @@ public class JobTests : GameTest
         Assert.All(All<Firecracker>(), c => Assert.True(c.transform.parent == null && c.GetComponent<FixedJoint>() == null));
         Assert.DoesNotContain(All<UnityEngine.VFX.VisualEffect>(), v => v.isActiveAndEnabled);
         Do("mouse 0", "wait 0.5");
-        Assert.Equal(RigidbodyConstraints.FreezeAll, body.constraints);
+        Assert.Equal(RigidbodyConstraints.FreezeRotation, body.constraints);
         Assert.True(pack.transform.position.y > 0.4f);
         Do("key Tab");
         Assert.True(body.isKinematic && body.constraints == RigidbodyConstraints.None);
