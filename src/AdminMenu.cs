@@ -30,7 +30,7 @@ public class AdminMenu : MonoBehaviourPunCallbacks
         else
         {
             adminText.text = "You're not the admin of the server take a cookie.";
-            adminMenu.SetActive(true);
+            adminMenu.SetActive(false);
         }
     }
 
@@ -46,8 +46,13 @@ public class AdminMenu : MonoBehaviourPunCallbacks
     }
 
     [PunRPC]
-    public void CleanMapRPC()
+    public void CleanMapRPC(PhotonMessageInfo info)
     {
+        if (!info.Sender.IsMasterClient)
+        {
+            return;
+        }
+
         GameManager.gameManager.FiringSystemsInWorld = 0;
         GameManager.gameManager.ClearFiringSystems();
         Spawnable[] spawnables = FindObjectsOfType<Spawnable>();

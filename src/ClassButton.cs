@@ -12,12 +12,12 @@ public class ClassButton : MonoBehaviour
 
     public void UI_OnClick()
     {
-        buttonBackground.color = normalColor;
+        buttonBackground.color = selectedColor;
     }
 
     public void UI_OnUnclick()
     {
-        buttonBackground.color = selectedColor;
+        buttonBackground.color = normalColor;
     }
 
 

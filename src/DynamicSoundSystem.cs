@@ -9,11 +9,16 @@ public class DynamicSoundSystem : MonoBehaviour
 
     /// <summary>
     /// Casts five rays from the object (no upward ray) and passes their average to the local
-    /// player's sound filters. Requires GameManager.gameManager and its LocalPlayer to be set
-    /// before the call.
+    /// player's sound filters. Requires GameManager.gameManager; without a local player there are
+    /// no filters to set.
     /// </summary>
     public void PlaySound(GameObject obj)
     {
+        if (GameManager.gameManager.LocalPlayer == null)
+        {
+            return;
+        }
+
         Transform objectToCast = obj.transform;
         raycastResults.Clear();
         //Raycast all directions from the player to calculate the shape of the cave

@@ -201,9 +201,11 @@ public class Firecracker : MonoBehaviourPun
         flash.GetComponent<LightFadeout>().StartLight();
 
 
-        float distance = Vector3.Distance(transform.position, GameManager.gameManager.LocalPlayer.transform.position);
+        GameObject localPlayer = GameManager.gameManager.LocalPlayer;
+        float distance = localPlayer != null ? Vector3.Distance(transform.position, localPlayer.transform.position) : 0;
 
-        // Sound is delayed by distance / 450, like the launch sounds.
+        // Sound is delayed by distance / 450, like the launch sounds, and not at all without a local
+        // player.
         yield return new WaitForSeconds(distance / 450);
         // Widened sixfold so distant players still hear the blast.
         explosionSound.maxDistance *= 6;
@@ -229,6 +231,13 @@ public class Firecracker : MonoBehaviourPun
     private IEnumerator StopPreburner()
     {
         yield return new WaitForSeconds(preburnerDuration);
-        preburnerEffect.Stop();
+        if (preburnerParticle != null)
+        {
+            preburnerParticle.Stop();
+        }
+        if (preburnerEffect != null)
+        {
+            preburnerEffect.Stop();
+        }
     }
 }

@@ -26,7 +26,7 @@ public class FireworkCategory : MonoBehaviour
     public void UI_OnUnhover()
     {
         LeanTween.moveLocal(line, new Vector2(125, 125), 0.5f);
-        LeanTween.value(gameObject, background.transform.localScale, orgScale / 1.1f, 0.5f).setOnUpdate((Vector3 val) => {
+        LeanTween.value(gameObject, background.transform.localScale, orgScale, 0.5f).setOnUpdate((Vector3 val) => {
             background.transform.localScale = val;
         });
     }

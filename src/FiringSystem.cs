@@ -101,7 +101,11 @@ public class FiringSystem : MonoBehaviourPun
             }
 
             // Each firework is lit without its fuse delay. The module delay is the only timing.
-            GameManager.gameManager.CheckFirework.LightFireworkNoDelay(f.transform);
+            // Only the owner lights them, as lighting already reaches every client.
+            if (photonView.IsMine)
+            {
+                GameManager.gameManager.CheckFirework.LightFireworkNoDelay(f.transform);
+            }
         }
     }
 }

@@ -44,8 +44,8 @@ public class FiringSystemController : MonoBehaviourPun
     {
         yield return new WaitForSeconds(mod.delay);
         // An empty slot is skipped. A 2 s delay here plus a 1 s module delay lights that module at
-        // 3 s.
-        if (mod.fs != null)
+        // 3 s. Only the owner fires the systems, as each system's Fire already reaches every client.
+        if (mod.fs != null && photonView.IsMine)
         {
             mod.fs.Fire();
         }

@@ -20,9 +20,8 @@ public class Fuse : MonoBehaviour
 
     private void Start()
     {
-        // This is the shared material, so the scroll shows on every renderer that uses the same
-        // material asset.
-        fuseMaterial = GetComponent<MeshRenderer>().sharedMaterial;
+        // This renderer's own copy of the material, so the scroll shows on this fuse alone.
+        fuseMaterial = GetComponent<MeshRenderer>().material;
         fuseMaterial.SetTextureOffset("_BaseColorMap", new Vector2(0, 0));
         propertyBlock = new MaterialPropertyBlock();
     }

@@ -135,8 +135,13 @@ public class GameManager : MonoBehaviourPunCallbacks
         photonView.RPC("ChangeDayNightRPC", RpcTarget.All, !night);
     }
     [PunRPC]
-    void ChangeDayNightRPC(bool n)
+    void ChangeDayNightRPC(bool n, PhotonMessageInfo info)
     {
+        if (!info.Sender.IsMasterClient)
+        {
+            return;
+        }
+
         // Depends on sky having been found in Start; exposure 11 is used for night and 16 for day.
         if (n)
         {

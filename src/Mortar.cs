@@ -105,9 +105,13 @@ public class Mortar : MonoBehaviourPun
         {
             return;
         }
-        // Treats the leaving collider as the held shell and undoes what OnTriggerEnter set.
-        _shellInside.ChangeQuickmatchState();
-        _shellInside.Mortar = null;
-        _shellInside = null;
+        // Undoes what OnTriggerEnter set on the leaving shell, and forgets it if it is the held one.
+        var shell = other.GetComponent<Pellet>();
+        shell.ChangeQuickmatchState();
+        shell.Mortar = null;
+        if (shell == _shellInside)
+        {
+            _shellInside = null;
+        }
     }
 }

@@ -127,9 +127,12 @@ public class Pellet : MonoBehaviourPun
             fuse.LightFuse(fuseTime);
             yield return new WaitForSeconds(fuseTime);
             // Started before the launch, so the trail and preburner begin as the shell leaves the
-            // tube.
+            // tube. Only the owner launches, as the launch already reaches every client.
             StartCoroutine("PelletInit");
-            _mortarIn.Launch();
+            if (photonView.IsMine)
+            {
+                _mortarIn.Launch();
+            }
         }
     }
     private IEnumerator ShellOnGround()
@@ -266,8 +269,9 @@ public class Pellet : MonoBehaviourPun
         if (explosionSound != null)
         {
             // Sound lags by distance / 450 s, measured to this client's local player, so 900 units
-            // away gives 2 s.
-            var distToPlayer = Vector3.Distance(transform.position, GameManager.gameManager.LocalPlayer.transform.position);
+            // away gives 2 s. Without a local player (back in the menu) it does not lag.
+            var localPlayer = GameManager.gameManager.LocalPlayer;
+            var distToPlayer = localPlayer != null ? Vector3.Distance(transform.position, localPlayer.transform.position) : 0;
             yield return new WaitForSeconds(distToPlayer / 450);
             GameManager.gameManager.DSS.PlaySound(explosionSound.gameObject);
             explosionSound.maxDistance *= 5;

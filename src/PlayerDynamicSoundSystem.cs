@@ -29,7 +29,7 @@ public class PlayerDynamicSoundSystem : MonoBehaviour
 
         //Calculate distance
         float distance = Vector3.Distance(this.transform.position, obj.transform.position);
-        // A new filter is added on every call. Distances under 80 stay at the 10 Hz floor.
-        obj.AddComponent<AudioHighPassFilter>().cutoffFrequency = Mathf.Clamp(distance / 8, 10, 22000);
+        // Distances under 80 stay at the 10 Hz floor.
+        highPassFilter.cutoffFrequency = Mathf.Clamp(distance / 8, 10, 22000);
     }
 }

@@ -322,6 +322,12 @@ public class PlayerInteraction : MonoBehaviourPun
                 }
             }
 
+            // A carried firework that went off is gone, so there is nothing left to hold.
+            if (!_canPickUp && _pickedUpObject == null)
+            {
+                _canPickUp = true;
+            }
+
             if (Input.GetMouseButtonDown(0))
             {
                 if (_canPickUp)

@@ -16,7 +16,14 @@ public class RocketTube : MonoBehaviourPun
     [PunRPC]
     public void InsertRocketRPC(int id)
     {
-        var obj = PhotonView.Find(id).gameObject;
+        // Replayed for a late joiner, the rocket may be gone by then.
+        var view = PhotonView.Find(id);
+        if (view == null)
+        {
+            return;
+        }
+
+        var obj = view.gameObject;
         
         var meshBounds = obj.GetComponent<Spawnable>().ObjMesh.sharedMesh.bounds;
         // Bottom centre of the mesh bounds in mesh space. Center (0,1,0) with extents.y 1 gives

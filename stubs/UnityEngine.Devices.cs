@@ -107,6 +107,8 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
+        public Material() { }
+        public Material(Material source) { name = source.name + " (Instance)"; offsets = new Dictionary<string, Vector2>(source.offsets); }
         public void SetTextureOffset(string name, Vector2 value) => offsets[name] = value;
         public Vector2 GetTextureOffset(string name) => offsets.TryGetValue(name, out var v) ? v : default;
     }
@@ -169,6 +171,16 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public Material sharedMaterial;
+        [NonSerialized] bool ownMaterial;
+        /// <summary>This renderer's own copy of its material, made on first use.</summary>
+        public Material material
+        {
+            get
+            {
+                if (!ownMaterial) { sharedMaterial = new Material(sharedMaterial); ownMaterial = true; }
+                return sharedMaterial;
+            }
+        }
         public Bounds bounds
         {
             get

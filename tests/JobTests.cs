@@ -146,6 +146,8 @@ public class JobTests : GameTest
         Assert.Equal(new[] { "Sky Rocket" }, All<Floater>().Select(f => f.Label));
         Do("ui SpawnMenu UI_FilterByClass 0");
         Assert.DoesNotContain(All<Floater>(), f => f.FireworkClass != FireworkClass.F1);
+        Do("ui Rockets UI_OnHover", "wait 0.5", "ui Rockets UI_OnUnhover", "wait 0.5");
+        Assert.Equal(Vector3.one, Find("Rockets").transform.localScale);
         Do("ui SpawnMenu UI_FilterByClass 1", "ui \"Sky Rocket\" UI_OnClick", "key Q");
         var rocket = Find("Rocket(Clone)");
         Assert.InRange(rocket.transform.position.y, -0.01f, 0.01f);

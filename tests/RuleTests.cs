@@ -44,6 +44,40 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void AShellsStarsStillBurstAndAreRemovedOnceThePlayerWentToTheMenu()
+    {
+        SinglePlayer();
+        LookDown(0.5f);
+        Spawn("Shells", "Peony Shell", "Shell");
+        Do("key E", "wait 4", "key Escape", "ui PauseMenu UI_OnGoToMenuClicked", "wait 3");
+        Assert.True(At("shown canvas Menu") < At("sound BurstSound of SubStar1"));
+        Assert.True(Saw("destroyed SubStar1") && !Saw("exception"));
+    }
+
+    [Fact]
+    public void TwoShellsLeavingTheMortarEachGetTheirQuickmatchBack()
+    {
+        SinglePlayer();
+        LookDown(0.5f);
+        var mortar = Spawn("Specials", "Mortar", "Mortar");
+        Turn(0.45f, 1);
+        Spawn("Shells", "Peony Shell", "Shell");
+        Turn(0.45f, 1);
+        Spawn("Shells", "Peony Shell", "Shell");
+        var shells = All<Pellet>().Where(p => p.name == "Shell(Clone)").ToArray();
+        foreach (var shell in shells)
+        {
+            shell.transform.position = mortar.transform.position + Vector3.up * 0.5f;
+            Do("wait 0.1");
+        }
+        foreach (var shell in shells) shell.transform.position = new Vector3(5, 0, 5);
+        Do("wait 0.1");
+        Assert.All(shells, s => Assert.True(((GameObject)Field(s, "quickmatchFolded")).activeSelf && s.Mortar == null));
+        Assert.Null(Field(mortar.GetComponent<Mortar>(), "_shellInside"));
+        Assert.False(Saw("exception"));
+    }
+
+    [Fact]
     public void AFirecrackerPushesANearbyBodyAndIsRemoved()
     {
         SinglePlayer();
@@ -56,6 +90,18 @@ public class RuleTests : GameTest
         Assert.True(Saw("effect started Blast") && Saw("light on Flash of Firecracker(Clone)"));
         Assert.True(Vector3.Distance(before, cake.transform.position) > 0.1f);
         Assert.False(cracker);
+    }
+
+    [Fact]
+    public void AFirecrackerThatGoesOffWhileCarriedIsLetGo()
+    {
+        SinglePlayer();
+        LookDown(0.5f);
+        Spawn("Firecrackers", "Firecracker", "Firecracker");
+        Do("key E", "mouse 0", "wait 1.6");
+        Assert.True(Saw("sound BangSound of Firecracker(Clone)"));
+        Assert.True((bool)Field(Player.GetComponent<PlayerInteraction>(), "_canPickUp"));
+        Assert.False(Saw("exception"));
     }
 
     [Fact]
@@ -76,6 +122,7 @@ public class RuleTests : GameTest
     {
         SinglePlayer();
         var reverb = Player.GetComponentInChildren<AudioReverbFilter>();
+        var highPass = Player.GetComponentInChildren<AudioHighPassFilter>();
         var low = new GameObject("Low");
         low.transform.position = new Vector3(0, 0.5f, 5);
         var high = new GameObject("High");
@@ -83,9 +130,11 @@ public class RuleTests : GameTest
         GameManager.gameManager.DSS.PlaySound(low);
         float own = reverb.decayTime;
         GameManager.gameManager.DSS.PlaySound(high);
+        Assert.InRange(highPass.cutoffFrequency, 11, 13);
         GameManager.gameManager.DSS.PlaySound(low);
         Assert.Equal(own, reverb.decayTime);
-        Assert.NotNull(low.GetComponent<AudioHighPassFilter>());
+        Assert.Equal(10, highPass.cutoffFrequency);
+        Assert.Null(low.GetComponent<AudioHighPassFilter>());
     }
 
     [Fact]
@@ -102,16 +151,24 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void OnlyTheMasterKicksAndAnEmptyChatLineSendsNothing()
+    public void OnlyTheMasterKicksOrUsesTheAdminMenuAndAnEmptyChatLineSendsNothing()
     {
-        Do("wait 0.5", "peer room Other", "wait 0.1", "ui Menu UI_EnableMenu 2", "ui Other OnClicked", "wait 1", "key T", "ui Peer1 UI_OnClicked", "wait 0.1");
+        Do("wait 0.5", "peer room Other", "wait 0.1", "ui Menu UI_EnableMenu 2", "ui Other OnClicked", "wait 1");
+        LookDown(0.5f);
+        var cake = Spawn("Cakes", "Party Cake", "Cake");
+        Do("key T", "ui Peer1 UI_OnClicked", "ui PlayerMenu UI_OnCleanMap", "ui PlayerMenu UI_OnDayClick", "wait 0.1");
         Assert.Equal(2, PhotonNetwork.CurrentRoom.PlayerCount);
         Assert.Equal("You're not the admin of the server take a cookie.", Find("AdminText").GetComponent<TMPro.TMP_Text>().text);
+        var admin = All<AdminMenu>().Single().adminMenu;
+        Assert.False(admin.activeSelf);
+        Assert.True(cake);
+        Assert.True((bool)Field(GameManager.gameManager, "night"));
         Do("key T", "key Y", "key Return", "wait 0.1");
         Assert.Equal("", Find("ChatText").GetComponent<TMPro.TMP_Text>().text);
         Do("peer leave Peer1", "wait 0.1");
         Assert.True(PhotonNetwork.IsMasterClient);
         Assert.Equal("Bruh Ur Owner Damn", Find("AdminText").GetComponent<TMPro.TMP_Text>().text);
+        Assert.True(admin.activeSelf);
     }
 
     [Fact]
