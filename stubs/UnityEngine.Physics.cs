@@ -159,7 +159,8 @@ namespace UnityEngine
                 Vector3 force = rb.force, torque = rb.torque;
                 rb.force = rb.torque = Vector3.zero;
                 if (rb.isKinematic || rb.GetComponent<FixedJoint>() != null) continue;
-                // Frozen position: neither gravity nor velocity moves it. Frozen rotation: no spin.
+                // A frozen position leaves the body where it is, unspun too (FreezeAll is the only such
+                // use). A frozen rotation alone only stops the spin.
                 if ((rb.constraints & RigidbodyConstraints.FreezePosition) == RigidbodyConstraints.FreezePosition) continue;
                 if (rb.useGravity) rb.velocity += gravity * dt;
                 rb.velocity += force / rb.mass * dt;
