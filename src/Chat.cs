@@ -20,12 +20,12 @@ public class Chat : MonoBehaviourPunCallbacks
         }
     }
 
-    public override void OnPlayerLeftRoom(Player newPlayer)
+    public override void OnPlayerLeftRoom(Player otherPlayer)
     {
         if (PhotonNetwork.IsMasterClient)
         {
             photonView.RPC("PushMessageServerRPC", RpcTarget.AllBuffered,
-            "<color=red>" + EscapeRichText(newPlayer.NickName) + " left the game</color>");
+            "<color=red>" + EscapeRichText(otherPlayer.NickName) + " left the game</color>");
         }
     }
 

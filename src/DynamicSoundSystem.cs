@@ -28,24 +28,24 @@ public class DynamicSoundSystem : MonoBehaviour
         raycastResults.Add(Raycast(objectToCast, Vector3.down));
         raycastResults.Add(Raycast(objectToCast, -Vector3.forward));
 
-        //Calculate the median, this will be used to calculate the size of the cave. Then call the sounds
+        //Calculate the mean, this will be used to calculate the size of the cave. Then call the sounds
         //Do this for every firework
-        GameManager.gameManager.LocalPlayer.GetComponent<PlayerMovement>().DSS.CalculateSound(CalculateMedian(), obj);
+        GameManager.gameManager.LocalPlayer.GetComponent<PlayerMovement>().DSS.CalculateSound(CalculateMean(), obj);
     }
 
     /// <summary>
-    /// Despite the name, returns the arithmetic mean of the five rays PlaySound has just cast for
-    /// this sound, so the count is never zero on that path.
+    /// The mean of the five rays PlaySound has just cast for this sound, so the count is never
+    /// zero on that path.
     /// </summary>
-    private float CalculateMedian()
+    private float CalculateMean()
     {
-        float median = 0;
+        float mean = 0;
         foreach (float r in raycastResults)
         {
-            median += r;
+            mean += r;
         }
-        median /= raycastResults.Count;
-        return median;
+        mean /= raycastResults.Count;
+        return mean;
     }
 
     private float Raycast(Transform position, Vector3 direction)

@@ -179,8 +179,8 @@ public class Firecracker : MonoBehaviourPun
         float range = gramAmount / 15; //15 g/m^2
         float force = gramAmount * 50;
 
-        Collider[] _col = Physics.OverlapSphere(transform.position, range);
-        foreach (Collider c in _col)
+        Collider[] colliders = Physics.OverlapSphere(transform.position, range);
+        foreach (Collider c in colliders)
         {
             if (c.GetComponent<Rigidbody>())
             {

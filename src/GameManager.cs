@@ -87,7 +87,7 @@ public class GameManager : MonoBehaviourPunCallbacks
         // Networked player instance, spawned once per room join, 2 units above the origin.
         PhotonNetwork.Instantiate("Player", new Vector3(0f, 2, 0f), Quaternion.identity);
 
-        // Update keeps overwriting this while someRandomCondition is true, so it only sticks after
+        // Update keeps overwriting this while isTimerRunning is true, so it only sticks after
         // the timer has cleared that flag.
         showText = false;
     }
@@ -216,7 +216,7 @@ public class GameManager : MonoBehaviourPunCallbacks
     private Player player;
 
     private bool showText = true; // dont change it
-    private bool someRandomCondition = true; // same / this is the var which is used to determine visibility
+    private bool isTimerRunning = true; // same / this is the var which is used to determine visibility
     private float currentTime; // do not change this
     private float executedTime; // same -
     private float timeToWait = 5f; 
@@ -228,7 +228,7 @@ public class GameManager : MonoBehaviourPunCallbacks
     public void Update()
     {
         currentTime = Time.time; // *current time
-        if (someRandomCondition)
+        if (isTimerRunning)
         {
             showText = true; // *hey if the condition is true - 1) show the text; 2) execute a timer < ^
         }
@@ -241,7 +241,7 @@ public class GameManager : MonoBehaviourPunCallbacks
         if (executedTime == 0f && currentTime - executedTime > timeToWait)
         {
             executedTime = 0f; // > this a timer that executed which puts the excute time to a 0 
-            someRandomCondition = false;
+            isTimerRunning = false;
         }
 
 

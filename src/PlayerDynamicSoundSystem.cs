@@ -9,23 +9,23 @@ public class PlayerDynamicSoundSystem : MonoBehaviour
     /// The filters are shared by this player, so each call overwrites the settings left by the
     /// previous firework.
     /// </summary>
-    public void CalculateSound(float median, GameObject obj)
+    public void CalculateSound(float mean, GameObject obj)
     {
         //Calculate last second paramaters for reverb feel
-        if(median / 15000 >= 0.1)
+        if(mean / 15000 >= 0.1)
         {
-            reverbFilter.decayHFRatio = Mathf.Clamp(median / 20000, 0.1f, 0.5f);
-            reverbFilter.reflectionsLevel = median / -10f;
+            reverbFilter.decayHFRatio = Mathf.Clamp(mean / 20000, 0.1f, 0.5f);
+            reverbFilter.reflectionsLevel = mean / -10f;
         }
         else
         {
-            // For example, a median of 50 gives a ratio of 0.25 and reflections of 20.
-            reverbFilter.decayHFRatio = Mathf.Clamp(median / 200, 0.1f, 0.5f);
-            reverbFilter.reflectionsLevel = 1000 / median;
+            // For example, a mean of 50 gives a ratio of 0.25 and reflections of 20.
+            reverbFilter.decayHFRatio = Mathf.Clamp(mean / 200, 0.1f, 0.5f);
+            reverbFilter.reflectionsLevel = 1000 / mean;
         }
 
         //Calculate speed and decay
-        reverbFilter.decayTime = median / 100;
+        reverbFilter.decayTime = mean / 100;
 
         //Calculate distance
         float distance = Vector3.Distance(this.transform.position, obj.transform.position);

@@ -89,39 +89,39 @@ public class SpawnMenuHandler : MonoBehaviour
             switch (floater.fireworkType)
             {
                 case FireworkType.Cake:
-                    GameObject temp = Instantiate(floaterPrefab, cakeContent);
-                    temp.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
-                    instantiatedFloaters.Add(temp.GetComponent<Floater>());           
+                    GameObject cakeFloater = Instantiate(floaterPrefab, cakeContent);
+                    cakeFloater.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(cakeFloater.GetComponent<Floater>());           
                     break;
                 case FireworkType.Rocket:
-                    GameObject temp2 = Instantiate(floaterPrefab, rocketContent);
-                    temp2.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
-                    instantiatedFloaters.Add(temp2.GetComponent<Floater>());
+                    GameObject rocketFloater = Instantiate(floaterPrefab, rocketContent);
+                    rocketFloater.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(rocketFloater.GetComponent<Floater>());
                     break;
                 case FireworkType.Shell:
-                    GameObject temp3 = Instantiate(floaterPrefab, shellContent);
-                    temp3.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
-                    instantiatedFloaters.Add(temp3.GetComponent<Floater>());
+                    GameObject shellFloater = Instantiate(floaterPrefab, shellContent);
+                    shellFloater.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(shellFloater.GetComponent<Floater>());
                     break;
                 case FireworkType.Firecracker:
-                    GameObject temp4 = Instantiate(floaterPrefab, firecrackersContent);
-                    temp4.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
-                    instantiatedFloaters.Add(temp4.GetComponent<Floater>());
+                    GameObject firecrackerFloater = Instantiate(floaterPrefab, firecrackersContent);
+                    firecrackerFloater.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(firecrackerFloater.GetComponent<Floater>());
                     break;
                 case FireworkType.Fountain:
-                    GameObject temp5 = Instantiate(floaterPrefab, fountainContent);
-                    temp5.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
-                    instantiatedFloaters.Add(temp5.GetComponent<Floater>());
+                    GameObject fountainFloater = Instantiate(floaterPrefab, fountainContent);
+                    fountainFloater.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(fountainFloater.GetComponent<Floater>());
                     break;
                 case FireworkType.Special:
-                    GameObject temp6 = Instantiate(floaterPrefab, specialContent);
-                    temp6.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
-                    instantiatedFloaters.Add(temp6.GetComponent<Floater>());
+                    GameObject specialFloater = Instantiate(floaterPrefab, specialContent);
+                    specialFloater.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(specialFloater.GetComponent<Floater>());
                     break;
                 case FireworkType.Singleshot:
-                    GameObject temp7 = Instantiate(floaterPrefab, singleshotsContent);
-                    temp7.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
-                    instantiatedFloaters.Add(temp7.GetComponent<Floater>());
+                    GameObject singleshotFloater = Instantiate(floaterPrefab, singleshotsContent);
+                    singleshotFloater.GetComponent<Floater>().SetVariables(floater.prefab, floater.fireworkType, floater.fireworkClass, floater.icon, floater.name);
+                    instantiatedFloaters.Add(singleshotFloater.GetComponent<Floater>());
                     break;
             }
         }
