@@ -55,8 +55,7 @@ public class FiringSystem : MonoBehaviourPun
     [PunRPC]
     private void AddFiringSystem()
     {
-        GameManager tempGameManager = GameManager.gameManager;
-        tempGameManager.FiringSystemsInWorld++;
+        GameManager.gameManager.FiringSystemsInWorld++;
 
         GameManager.gameManager.AddFiringSystem(this);
         // The ID is the running count, starting at 1 and shown as three digits, so 7 shows "007".
@@ -66,12 +65,12 @@ public class FiringSystem : MonoBehaviourPun
 
     public Module[] getModules()
     {
-        return (modules);
+        return modules;
     }
 
     public Module getModuleByIndex(int i)
     {
-        return (modules[i]);
+        return modules[i];
     }
 
     public void Fire()

@@ -18,12 +18,12 @@ public class FiringSystemController : MonoBehaviourPun
 
     public FiringSystemModule[] getModules()
     {
-        return (modules);
+        return modules;
     }
 
     public FiringSystemModule getModuleByIndex(int i)
     {
-        return (modules[i]);
+        return modules[i];
     }
 
     public void Fire()

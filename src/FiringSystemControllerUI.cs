@@ -50,14 +50,14 @@ public class FiringSystemControllerUI : MonoBehaviourPun
     [PunRPC]
     void ModuleDelayRPC(object[] variables)
     {
-        FiringSystemController instance = (FiringSystemController)PhotonView.Find((int)variables[2]).GetComponent<FiringSystemController>();
+        FiringSystemController instance = PhotonView.Find((int)variables[2]).GetComponent<FiringSystemController>();
         instance.getModuleByIndex((int)variables[0]).delay = (float)variables[1];
     }
 
     [PunRPC]
     void FiringSystemUpdateRPC(object[] variables)
     {
-        FiringSystemController instance = (FiringSystemController)PhotonView.Find((int)variables[2]).GetComponent<FiringSystemController>();
+        FiringSystemController instance = PhotonView.Find((int)variables[2]).GetComponent<FiringSystemController>();
         FiringSystem newFS = GameManager.gameManager.FindFiringSystemByID((int)variables[1]);
         instance.getModuleByIndex((int)variables[0]).fs = newFS;
     }

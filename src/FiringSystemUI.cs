@@ -53,7 +53,7 @@ public class FiringSystemUI : MonoBehaviourPun
     {
         object[] variables = new object[3];
         variables[0] = curModule;
-        variables[1] = (float)float.Parse(delay);
+        variables[1] = float.Parse(delay);
         variables[2] = connectedFiringSystem.GetComponent<PhotonView>().ViewID;
 
         // Call the event locally first, the send it to other players via the same event
@@ -63,7 +63,7 @@ public class FiringSystemUI : MonoBehaviourPun
     [PunRPC]
     void ModuleDelayRPC(object[] variables)
     {
-         FiringSystem fs = (FiringSystem)PhotonView.Find((int)variables[2]).GetComponent<FiringSystem>();
+         FiringSystem fs = PhotonView.Find((int)variables[2]).GetComponent<FiringSystem>();
          fs.getModuleByIndex((int)variables[0]).delay = (float)variables[1];
     }
 

@@ -175,8 +175,7 @@ public class GameManager : MonoBehaviourPunCallbacks
     public void SetObject()
     {
         // TagObject must hold a GameObject here; any other type makes the cast throw.
-        GameObject player = (GameObject)PhotonNetwork.LocalPlayer.TagObject;
-        LocalPlayer = player.gameObject;
+        LocalPlayer = (GameObject)PhotonNetwork.LocalPlayer.TagObject;
     }
 
 
@@ -203,12 +202,11 @@ public class GameManager : MonoBehaviourPunCallbacks
             // mesh rests on the surface.
             Vector3 mod = prepBounds.center + new Vector3(0, -prepBounds.extents.y, 0);
 
-            Vector3 pos = new Vector3(hit.point.x, hit.point.y, hit.point.z) - mod;
+            Vector3 pos = hit.point - mod;
 
-            GameObject go;
             // Resource path is the type plus "s/", e.g. type "Rocket" loads "Rockets/<prefab
             // name>".
-            go = PhotonNetwork.Instantiate(floater.FireworkType + "s/" + floater.Prefab.name, pos, Quaternion.identity);
+            PhotonNetwork.Instantiate(floater.FireworkType + "s/" + floater.Prefab.name, pos, Quaternion.identity);
         }
     }
 

@@ -46,7 +46,7 @@ public class NetworkingStartup : MonoBehaviourPunCallbacks
             PhotonNetwork.OfflineMode = true;
 
             RoomOptions roomOptions = new RoomOptions();
-            roomOptions.MaxPlayers = 0x1;
+            roomOptions.MaxPlayers = 1;
             roomOptions.IsVisible = false;
 
             PhotonNetwork.JoinOrCreateRoom("Offline Room" + UnityEngine.Random.Range(0, 9999), roomOptions, null);
