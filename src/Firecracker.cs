@@ -11,7 +11,6 @@ public class Firecracker : MonoBehaviourPun
     private bool _isDone;
     [Header("Main Properties")]
     [SerializeField] private float minFuseTime;
-    [Header("Main Properties")]
     [SerializeField] private float maxFuseTime;
     [SerializeField] private VisualEffect explosionParticle;
     [SerializeField] private AudioSource explosionSound;

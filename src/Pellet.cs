@@ -13,7 +13,6 @@ public class Pellet : MonoBehaviourPun
 {
     [Header("Main Properties")] 
     [SerializeField] private float minExplosionDelay;
-    [Header("Main Properties")] 
     [SerializeField] private float maxExplosionDelay;
 
     [SerializeField] private float minPreburnerBurnout;

@@ -16,7 +16,6 @@ public class Rocket : MonoBehaviourPun
     
     [Header("Main Properties")] 
     [SerializeField] private float minFuseTime;
-    [Header("Main Properties")] 
     [SerializeField] private float maxFuseTime;
     [SerializeField] private float launchPower;
     [SerializeField] private AudioSource launchSound;
