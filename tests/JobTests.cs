@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Rendering.HighDefinition;
 using Xunit;
 
-/// <summary>One short test for each job the game offers (DESIGN.md's list), played through the host's commands.</summary>
+/// <summary>One short test for each job the game offers, played through the host's commands.</summary>
 public class JobTests : GameTest
 {
     [Fact]
